@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Description;
-using System.Xml;
 
 namespace KactusDiscovery
 {
@@ -44,11 +43,6 @@ namespace KactusDiscovery
             public SerializadorConObjetos(OperationDescription operacion) : base(operacion) { }
 
             public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
-            {
-                return new DataContractSerializer(type, name, ns, new List<Type>(knownTypes) { typeof(object[]) });
-            }
-
-            public override XmlObjectSerializer CreateSerializer(Type type, XmlDictionaryString name, XmlDictionaryString ns, IList<Type> knownTypes)
             {
                 return new DataContractSerializer(type, name, ns, new List<Type>(knownTypes) { typeof(object[]) });
             }
