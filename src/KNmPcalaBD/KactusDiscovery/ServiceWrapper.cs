@@ -25,7 +25,7 @@ namespace KactusDiscovery
     {
         public static NetTcpBinding Enlace()
         {
-            return new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
+            return new NetTcpBinding(SecurityMode.Transport) { MaxReceivedMessageSize = int.MaxValue };
         }
 
         // Mono no aplica [ServiceKnownType] en operaciones síncronas: cada operación recibe un serializador con object[].
