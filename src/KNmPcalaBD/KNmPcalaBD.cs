@@ -222,8 +222,8 @@ namespace KNmPcalaBD
         Object g_data_out;
         string g_Txterror;
 
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -260,16 +260,16 @@ namespace KNmPcalaBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            var channelFactory = new ServiceWrapper<IKNmPcalaWCF>(valueA, valueB);
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
+            var channelFactory = new ServiceWrapper<IKNmPcalaWCF>(pStServidor, pStPuerto);
             com = channelFactory.Channel;
         }
 

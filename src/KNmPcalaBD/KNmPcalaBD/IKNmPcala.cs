@@ -7,7 +7,7 @@ namespace KNmPcalaBD
      [GuidAttribute("7C1CAD76-B608-4AAB-913E-7594D31C35D3")]
     public interface IKNmPcala
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

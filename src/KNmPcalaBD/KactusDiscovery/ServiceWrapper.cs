@@ -6,14 +6,14 @@ using System.ServiceModel.Description;
 
 namespace KactusDiscovery
 {
-    // Abre el canal WCF hacia el servidor de aplicaciones Kactus: valueA es el host, valueB el puerto.
+    // Abre el canal WCF hacia el servidor de aplicaciones Kactus, en el servidor y puerto dados.
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
-            var direccion = new EndpointAddress(string.Format("net.tcp://{0}:{1}/{2}", valueA, valueB, typeof(T).Name));
+            var direccion = new EndpointAddress(string.Format("net.tcp://{0}:{1}/{2}", servidor, puerto, typeof(T).Name));
             var fabrica = new ChannelFactory<T>(ServiceWrapper.Enlace(), direccion);
             ServiceWrapper.TiposConocidos(fabrica.Endpoint.Contract);
             Channel = fabrica.CreateChannel();
