@@ -107,7 +107,7 @@ namespace KNmPcalaBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -132,7 +132,7 @@ namespace KNmPcalaBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -157,7 +157,7 @@ namespace KNmPcalaBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -182,7 +182,7 @@ namespace KNmPcalaBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -206,7 +206,7 @@ namespace KNmPcalaBD
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -215,7 +215,7 @@ namespace KNmPcalaBD
         }
 
         private IKNmPcalaWCF com;
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         //Variables globales
         Object g_data_in;
@@ -297,11 +297,11 @@ namespace KNmPcalaBD
             }
             catch (CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -321,11 +321,11 @@ namespace KNmPcalaBD
             }
             catch (CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -345,11 +345,11 @@ namespace KNmPcalaBD
             }
             catch (CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -372,11 +372,11 @@ namespace KNmPcalaBD
             }
             catch (CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -398,11 +398,11 @@ namespace KNmPcalaBD
             }
             catch (CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -423,11 +423,11 @@ namespace KNmPcalaBD
             }
             catch (CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
