@@ -269,8 +269,7 @@ namespace KNmPcalaBD
         {
             g_servidor = pStServidor;
             g_puerto = pStPuerto;
-            var channelFactory = new ServiceWrapper<IKNmPcalaWCF>(pStServidor, pStPuerto);
-            com = channelFactory.Channel;
+            com = new ServiceWrapper<IKNmPcalaWCF>(pStServidor, pStPuerto).Channel;
         }
 
         public int Generic(object pDataIN, out object pDataOUT)
@@ -389,8 +388,7 @@ namespace KNmPcalaBD
             try
             {
                 Object[] DatosIN = (Object[])pDataIN;
-                int resultado = com.GenerarRMT(DatosIN);
-                return (resultado);
+                return com.GenerarRMT(DatosIN);
             }
             catch (FaultException ex)
             {
